@@ -421,6 +421,14 @@ namespace IP_Publisher_NS
 		}
 		#endregion
 
+		#region Main
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new IP_Publisher_Configurator());
+		}
+		#endregion
+
 		#region LoadSettings
 		private void LoadSettings()
 		{
