@@ -425,6 +425,17 @@ namespace IP_Publisher_NS
 		[STAThread]
 		static void Main()
 		{
+			// Upgrade the previously installed version file in case this is an upgrade.
+			if (File.Exists("IP Publisher.exe.config"))
+			{
+				try
+				{
+					File.Copy("IP Publisher.exe.config","IP Publisher Configurator.exe.config",true);
+				}
+				catch
+				{
+				}
+			}
 			Application.Run(new IP_Publisher_Configurator());
 		}
 		#endregion
@@ -432,17 +443,6 @@ namespace IP_Publisher_NS
 		#region LoadSettings
 		private void LoadSettings()
 		{
-			// Upgrade the previously installed version file in case this is an upgrade.
-			if (File.Exists("IP Publisher.exe.config"))
-			{
-				try
-				{
-					File.Copy("IP Publisher.exe.config","IP Publisher Configurator.exe.config");
-				}
-				catch
-				{
-				}
-			}
 			// Load the most recent installed version file for this app.
 			if (File.Exists("IP Publisher Configurator.exe.config"))
 			{

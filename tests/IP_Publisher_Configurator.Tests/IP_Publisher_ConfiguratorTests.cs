@@ -81,5 +81,69 @@ namespace IP_Publisher_NS.Tests
 			return config.SelectSingleNode("/configuration/appSettings/add[@key='" + key + "']/@value").Value;
 		}
 		#endregion
+
+		#region Load at start
+		[Test]
+		public void StartCopiesTheSavedSettingsOverTheOldOnes()
+		{
+			File.WriteAllText("IP Publisher Configurator.exe.config", Config("<add key=\"RecipientEmailAddress\" value=\"first@example.org\" />"));
+			File.WriteAllText("IP Publisher.exe.config", Config("<add key=\"RecipientEmailAddress\" value=\"second@example.org\" />"));
+			Application.Idle += CloseShownForm;
+			typeof(IP_Publisher_Configurator).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			Assert.AreEqual(File.ReadAllText("IP Publisher.exe.config"), File.ReadAllText("IP Publisher Configurator.exe.config"));
+		}
+
+		private static void CloseShownForm(object sender, EventArgs e)
+		{
+			Application.Idle -= CloseShownForm;
+			Application.OpenForms[0].Close();
+		}
+
+		// Windows Forms reads the .config once, when it starts, so the load runs in a domain that reads this one.
+		[Test]
+		public void LoadFillsTheFieldsFromTheConfigOrTheirFallbacks()
+		{
+			File.WriteAllText("IP Publisher Configurator.exe.config", Config(
+				"<add key=\"RecipientEmailAddress\" value=\"second@example.org\" />" +
+				"<add key=\"Frequency\" value=\"hourly\" />" +
+				"<add key=\"StillRunningFrequency\" value=\"60\" />" +
+				"<add key=\"ReportErrors\" value=\"true\" />"));
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = Path.GetFullPath("IP Publisher Configurator.exe.config");
+			AppDomain load = AppDomain.CreateDomain("load", null, setup);
+			try
+			{
+				load.DoCallBack(LoadAndReadFields);
+				Assert.AreEqual("second@example.org", load.GetData("txtRecipientEmailAddress"));
+				Assert.AreEqual("", load.GetData("txtTracertArguments"));
+				Assert.AreEqual(3600m, load.GetData("nudCheckFrequency"));
+				Assert.AreEqual(60m, load.GetData("nudStillRunningFrequency"));
+				Assert.AreEqual(true, load.GetData("checkReportErrors"));
+			}
+			finally
+			{
+				AppDomain.Unload(load);
+			}
+		}
+
+		private static string Config(string settings)
+		{
+			return "<?xml version=\"1.0\"?><configuration><appSettings>" + settings + "</appSettings></configuration>";
+		}
+
+		private static void LoadAndReadFields()
+		{
+			using (IP_Publisher_Configurator loaded = new IP_Publisher_Configurator())
+			{
+				typeof(IP_Publisher_Configurator).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loaded, null);
+				AppDomain.CurrentDomain.SetData("txtRecipientEmailAddress", ((Control)Field(loaded, "txtRecipientEmailAddress")).Text);
+				AppDomain.CurrentDomain.SetData("txtTracertArguments", ((Control)Field(loaded, "txtTracertArguments")).Text);
+				AppDomain.CurrentDomain.SetData("nudCheckFrequency", ((NumericUpDown)Field(loaded, "nudCheckFrequency")).Value);
+				AppDomain.CurrentDomain.SetData("nudStillRunningFrequency", ((NumericUpDown)Field(loaded, "nudStillRunningFrequency")).Value);
+				AppDomain.CurrentDomain.SetData("checkReportErrors", ((CheckBox)Field(loaded, "checkReportErrors")).Checked);
+			}
+		}
+		#endregion
 	}
 }
