@@ -145,5 +145,30 @@ namespace IP_Publisher_NS.Tests
 			}
 		}
 		#endregion
+
+		#region Test Settings
+		// tracert.exe is the stand-in in stubs/, which must be on PATH.
+		[Test]
+		public void TestSettingsShowsTheFirstGroupAsTheDetectedIP()
+		{
+			Assert.AreEqual("127.0.0.1", TestSettings("-h 1 127.0.0.1", @"\((\d+\.\d+\.\d+\.\d+)\)"));
+			StringAssert.Contains("traceroute to 127.0.0.1", ((Control)Field(form, "txtTracertOutput")).Text);
+		}
+
+		[Test]
+		public void TestSettingsReportsNoMatchAndABadExpression()
+		{
+			Assert.AreEqual("No matches.", TestSettings("-h 1 127.0.0.1", "(not in the output)"));
+			StringAssert.StartsWith("Error: ", TestSettings("-h 1 127.0.0.1", "("));
+		}
+
+		private string TestSettings(string arguments, string expression)
+		{
+			((Control)Field(form, "txtTracertArguments")).Text = arguments;
+			((Control)Field(form, "txtTracertRegularExpression")).Text = expression;
+			Click(form, "txtTestSettings_Click");
+			return ((Control)Field(form, "txtIP")).Text;
+		}
+		#endregion
 	}
 }
