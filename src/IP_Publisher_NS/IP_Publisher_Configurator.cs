@@ -597,13 +597,13 @@ namespace IP_Publisher_NS
 			txtIP.Text = "Testing...";
 			txtIP.Refresh();
 			p.Start();
-			p.WaitForExit();
 			StreamReader output = p.StandardOutput;
 			string tracertOutput = "";
-			while (output.Peek() != -1)
+			while (!output.EndOfStream)
 			{
 				tracertOutput += output.ReadLine();
 			}
+			p.WaitForExit();
 			txtTracertOutput.Text = tracertOutput;
 			try
 			{

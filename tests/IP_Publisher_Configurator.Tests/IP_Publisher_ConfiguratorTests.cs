@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -160,6 +161,24 @@ namespace IP_Publisher_NS.Tests
 		{
 			Assert.AreEqual("No matches.", TestSettings("-h 1 127.0.0.1", "(not in the output)"));
 			StringAssert.StartsWith("Error: ", TestSettings("-h 1 127.0.0.1", "("));
+		}
+
+		// This tracert writes more than a pipe holds before the line to match, and gives up after 10 seconds if nothing reads it.
+		[Test]
+		public void TestSettingsReadsMoreOutputThanThePipeHolds()
+		{
+			File.WriteAllText("tracert.exe", "#!/bin/bash\nexec timeout 10 bash -c 'for i in $(seq 2000); do echo \" $i  <1 ms  hop-$i.example.org [10.0.0.1]\"; done; echo \"Trace to (127.0.0.9) complete.\"'\n");
+			Process.Start("chmod", "+x tracert.exe").WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", Directory.GetCurrentDirectory() + ":" + path);
+			try
+			{
+				Assert.AreEqual("127.0.0.9", TestSettings("127.0.0.9", @"\((\d+\.\d+\.\d+\.\d+)\)"));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
 		}
 
 		private string TestSettings(string arguments, string expression)
