@@ -29,7 +29,7 @@ namespace IP_Publisher_NS
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.TextBox txtSubject;
 		private System.Windows.Forms.Label label8;
-		private System.Windows.Forms.Button txtTestSettings;
+		private System.Windows.Forms.Button btnTestSettings;
 		private System.Windows.Forms.TextBox txtIP;
 		private System.Windows.Forms.Label label9;
 		private System.Windows.Forms.GroupBox groupBox1;
@@ -66,7 +66,7 @@ namespace IP_Publisher_NS
 			this.label7 = new System.Windows.Forms.Label();
 			this.txtSubject = new System.Windows.Forms.TextBox();
 			this.label8 = new System.Windows.Forms.Label();
-			this.txtTestSettings = new System.Windows.Forms.Button();
+			this.btnTestSettings = new System.Windows.Forms.Button();
 			this.txtIP = new System.Windows.Forms.TextBox();
 			this.label9 = new System.Windows.Forms.Label();
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
@@ -205,14 +205,14 @@ namespace IP_Publisher_NS
 			this.label8.Text = "Email subject line:";
 			this.label8.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
-			// txtTestSettings
+			// btnTestSettings
 			// 
-			this.txtTestSettings.Location = new System.Drawing.Point(8, 24);
-			this.txtTestSettings.Name = "txtTestSettings";
-			this.txtTestSettings.Size = new System.Drawing.Size(88, 23);
-			this.txtTestSettings.TabIndex = 0;
-			this.txtTestSettings.Text = "Test Settings";
-			this.txtTestSettings.Click += new System.EventHandler(this.txtTestSettings_Click);
+			this.btnTestSettings.Location = new System.Drawing.Point(8, 24);
+			this.btnTestSettings.Name = "btnTestSettings";
+			this.btnTestSettings.Size = new System.Drawing.Size(88, 23);
+			this.btnTestSettings.TabIndex = 0;
+			this.btnTestSettings.Text = "Test Settings";
+			this.btnTestSettings.Click += new System.EventHandler(this.btnTestSettings_Click);
 			// 
 			// txtIP
 			// 
@@ -240,7 +240,7 @@ namespace IP_Publisher_NS
 				| System.Windows.Forms.AnchorStyles.Right)));
 			this.groupBox1.Controls.Add(this.txtTracertOutput);
 			this.groupBox1.Controls.Add(this.txtIP);
-			this.groupBox1.Controls.Add(this.txtTestSettings);
+			this.groupBox1.Controls.Add(this.btnTestSettings);
 			this.groupBox1.Controls.Add(this.label9);
 			this.groupBox1.Controls.Add(this.label10);
 			this.groupBox1.FlatStyle = System.Windows.Forms.FlatStyle.System;
@@ -586,7 +586,7 @@ namespace IP_Publisher_NS
 			LoadSettings();
 		}
 
-		private void txtTestSettings_Click(object sender, System.EventArgs e)
+		private void btnTestSettings_Click(object sender, System.EventArgs e)
 		{
 			Process p = new Process();
 			p.StartInfo.FileName = "tracert.exe";

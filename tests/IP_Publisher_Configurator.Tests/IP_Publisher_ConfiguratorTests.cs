@@ -185,7 +185,7 @@ namespace IP_Publisher_NS.Tests
 		{
 			((Control)Field(form, "txtTracertArguments")).Text = arguments;
 			((Control)Field(form, "txtTracertRegularExpression")).Text = expression;
-			Click(form, "txtTestSettings_Click");
+			Click(form, "btnTestSettings_Click");
 			return ((Control)Field(form, "txtIP")).Text;
 		}
 		#endregion
